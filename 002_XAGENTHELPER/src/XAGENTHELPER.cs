@@ -22,7 +22,7 @@ namespace XAGENT_HELPER
 
         public static void LogMessage(string filename, string content = "")
         {
-            File.WriteAllText($@"C:\Tech\XAGENT\LOGS\Helper_{filename}_{DateTime.Now.ToString("yyyyMMddhhmmss")}.txt", content);
+            File.WriteAllText($@"C:\Tech\XAGENT\LOGS\Helper_{filename}_{DateTime.Now.ToString("yyyyMMddHHmmss")}.txt", content);
         }
 
         public static void LogError(Exception ex)
@@ -30,7 +30,7 @@ namespace XAGENT_HELPER
             var frame = new StackTrace(ex, true).GetFrame(0);
             var line = frame?.GetFileLineNumber();
 
-            File.WriteAllText($@"C:\Tech\XAGENT\LOGS\Helper_error_{DateTime.Now.ToString("yyyyMMddhhmmss")}.txt", $"{ex.Message}\r\nXAGENTHELPER.cs Line:\r\n{line}\r\nStackTrace:\r\n{ex.StackTrace}");
+            File.WriteAllText($@"C:\Tech\XAGENT\LOGS\Helper_error_{DateTime.Now.ToString("yyyyMMddHHmmss")}.txt", $"{ex.Message}\r\nXAGENTHELPER.cs Line:\r\n{line}\r\nStackTrace:\r\n{ex.StackTrace}");
         }
 
         public static void LoadConfig()
@@ -152,7 +152,7 @@ namespace XAGENT_HELPER
                     var frame = new StackTrace(ex, true).GetFrame(0);
                     var line = frame?.GetFileLineNumber();
 
-                    File.WriteAllText($@"C:\Tech\XAGENT\LOGS\DownloadError_{DateTime.Now.ToString("yyyyMMddhhmmss")}.txt", $"{ex.Message}\r\nWebHelper.cs Line:\r\n{line}\r\nStackTrace:\r\n{ex.StackTrace}");
+                    File.WriteAllText($@"C:\Tech\XAGENT\LOGS\DownloadError_{DateTime.Now.ToString("yyyyMMddHHmmss")}.txt", $"{ex.Message}\r\nWebHelper.cs Line:\r\n{line}\r\nStackTrace:\r\n{ex.StackTrace}");
                     return;
                 }
             }
