@@ -42,6 +42,7 @@ namespace XAGENT_HELPER
                 var agent64 = registryKey.OpenSubKey(@"Software\DRABEVEL\XAGENT");
 
                 XNumber = softw64.GetValue("XNumber").ToString();
+                BaseURL = softw64.GetValue("BaseURL", BaseURL).ToString();
 
                 var version64 = registryKey.OpenSubKey(@"Software\DRABEVEL\XAGENT\Versions", true);
                 if (version64 == null) version64 = registryKey.CreateSubKey(@"Software\DRABEVEL\XAGENT\Versions");
