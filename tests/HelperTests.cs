@@ -86,11 +86,13 @@ namespace Tests
         }
 
         [Fact]
-        public void FailedDownloadIsLogged()
+        public void FailedDownloadIsLoggedAndNotRecorded()
         {
             status = 404;
             Start("1.0.0.0", "1.0.0.1");
             WaitFor(() => Logged("Helper_error_*") && Logged("DownloadError_*"));
+            Thread.Sleep(500);
+            Assert.Equal("1.0.0.0", Key(@"XAGENT\Versions").GetValue("XAgent"));
         }
 
         [Fact]

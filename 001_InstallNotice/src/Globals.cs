@@ -31,7 +31,8 @@ namespace InstallNotice
             // This also registers the typeface with GDI so controls that draw text through GDI
             // rather than GDI+ can find it. The font count written to dummy is ignored.
             AddFontMemResourceEx(pointerFont, (uint)Properties.Resources.RobotoCondensed_VariableFont_wght.Length, IntPtr.Zero, ref dummy);
-            Marshal.FreeCoTaskMem(pointerFont);
+            // The collection reads the block for as long as the fonts are used, so it is freed at exit.
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Marshal.FreeCoTaskMem(pointerFont);
 
             // This assumes the resource holds at least one family. All four fonts share it, and
             // sizes are in points.

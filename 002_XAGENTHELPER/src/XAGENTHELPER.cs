@@ -56,6 +56,7 @@ namespace XAGENT_HELPER
                 agentVersionA = versionA64.GetValue("XAgent").ToString();
 
                 setupPerformed = agent64.GetValue("SetupPerformed").ToString();
+                softw64.Close(); agent64.Close(); version64.Close(); versionA64.Close();
             }
             catch (Exception ex)
             {
@@ -71,7 +72,7 @@ namespace XAGENT_HELPER
                 {
                     LogMessage("Update Found", "Current Version: " + agentVersion + " New Version: " + agentVersionA);
 
-                    Process.Start("net", "stop XAgent");
+                    Process.Start("net", "stop XAgent").WaitForExit();
                     LogMessage("Updating", "Download from " + BaseURL + "/XAgent.exe to C:\\Tech\\XAGENT\\XAgent.exe");
 
                     var url = BaseURL + "/XAgent.exe";
@@ -94,9 +95,10 @@ namespace XAGENT_HELPER
                             AgentInfo.LogError(ex);
                         }
                     }
-                    WebHelper.downloadFile(BaseURL + "/XAgent.exe", @"C:\Tech\XAGENT\XAgent.exe");
+                    var downloaded = await WebHelper.downloadFile(BaseURL + "/XAgent.exe", @"C:\Tech\XAGENT\XAgent.exe");
 
                     Process.Start("net", "start XAgent");
+                    if (!downloaded) return;
 
                     var registryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
                     var versionA64 = registryKey.OpenSubKey(@"Software\DRABEVEL\XAGENT\Versions", true);
@@ -134,7 +136,7 @@ namespace XAGENT_HELPER
 
     public static class WebHelper
     {
-        public static async Task downloadFile(string url, string filePath)
+        public static async Task<bool> downloadFile(string url, string filePath)
         {
             using (var client = new HttpClient())
             {
@@ -154,9 +156,10 @@ namespace XAGENT_HELPER
                     var line = frame?.GetFileLineNumber();
 
                     File.WriteAllText($@"C:\Tech\XAGENT\LOGS\DownloadError_{DateTime.Now.ToString("yyyyMMddHHmmss")}.txt", $"{ex.Message}\r\nWebHelper.cs Line:\r\n{line}\r\nStackTrace:\r\n{ex.StackTrace}");
-                    return;
+                    return false;
                 }
             }
+            return true;
         }
     }
 
