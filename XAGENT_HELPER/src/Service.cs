@@ -29,7 +29,7 @@ namespace XAGENT_HELPER
         private void Check()
         {
             AgentInfo.LoadConfig();
-            AgentInfo.ensusreAgentRunning();
+            AgentInfo.ensureAgentRunning();
             AgentInfo.UpdateAvailable();
         }
     }

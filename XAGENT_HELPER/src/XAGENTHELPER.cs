@@ -116,7 +116,7 @@ namespace XAGENT_HELPER
             }
         }
 
-        public static void ensusreAgentRunning()
+        public static void ensureAgentRunning()
         {
             try
             {
