@@ -101,11 +101,11 @@ namespace XAGENT_HELPER
                     if (!downloaded) return;
 
                     var registryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
-                    var versionA64 = registryKey.OpenSubKey(@"Software\DRABEVEL\XAGENT\Versions", true);
-                    if (versionA64 == null)
-                        versionA64 = registryKey.CreateSubKey(@"Software\DRABEVEL\XAGENT\Versions");
-                    versionA64.SetValue("XAgent", agentVersionA);
-                    versionA64.Close();
+                    var version64 = registryKey.OpenSubKey(@"Software\DRABEVEL\XAGENT\Versions", true);
+                    if (version64 == null)
+                        version64 = registryKey.CreateSubKey(@"Software\DRABEVEL\XAGENT\Versions");
+                    version64.SetValue("XAgent", agentVersionA);
+                    version64.Close();
 
                     agentVersion = agentVersionA;
                 }
