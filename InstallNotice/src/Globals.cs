@@ -27,10 +27,10 @@ namespace InstallNotice
             IntPtr pointerFont = Marshal.AllocCoTaskMem(fontData.Length);
             Marshal.Copy(fontData, 0, pointerFont, fontData.Length);
             uint dummy = 0;
-            fonts.AddMemoryFont(pointerFont, Properties.Resources.RobotoCondensed_VariableFont_wght.Length);
+            fonts.AddMemoryFont(pointerFont, fontData.Length);
             // This also registers the typeface with GDI so controls that draw text through GDI
             // rather than GDI+ can find it. The font count written to dummy is ignored.
-            AddFontMemResourceEx(pointerFont, (uint)Properties.Resources.RobotoCondensed_VariableFont_wght.Length, IntPtr.Zero, ref dummy);
+            AddFontMemResourceEx(pointerFont, (uint)fontData.Length, IntPtr.Zero, ref dummy);
             // The collection reads the block for as long as the fonts are used, so it is freed at exit.
             AppDomain.CurrentDomain.ProcessExit += (s, e) => Marshal.FreeCoTaskMem(pointerFont);
 
